@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BunibuniBlink : MonoBehaviour
+{
+    void Start() { }
+    void Update() { }
+}

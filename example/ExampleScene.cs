@@ -53,7 +53,7 @@ public static class ExampleScene
         fortuneRect.anchoredPosition = new Vector2(Screen.width / 2f - 160f, Screen.height / 2f - 110f);
 
         var entrance = new GameObject("HouseEntrance");
-        entrance.transform.position = new Vector3(7f, -0.5f, 0f);
+        entrance.transform.position = new Vector3(7f, -0.12f, 0f);
         SpriteRenderer houseLight = Renderer("HouseLight", new Vector3(7f, 1f, 3f), Blank("houseLight", 200, 200));
         SpriteRenderer houseLightGlow = Renderer("HouseLightglow", new Vector3(7f, 1f, 2.9f), Blank("houseLightGlow", 300, 300));
         SpriteRenderer houseLightMadowaku = Renderer("HouseLightMadowaku", new Vector3(7f, 1f, 2.8f), Blank("houseLightMadowaku", 200, 200));

@@ -157,6 +157,7 @@ public class JobTests : SceneTest
         PlayerLoopHost.SendApplicationFocus(false);
         SavePeriod(TimeManager.TimeOfDay.Night1, 0f, 10);
         PlayerLoopHost.SendApplicationPause(false);
+        SavePeriod(TimeManager.TimeOfDay.Night1, 0f, 20);
         PlayerLoopHost.SendApplicationFocus(true);
         Assert.Equal(TimeManager.TimeOfDay.Night2, Clock.CurrentTime);
         Assert.False(Pet.GetComponent<SpriteRenderer>().enabled);

@@ -4,12 +4,10 @@ using System;
 
 namespace UnityEngine
 {
+    /// <summary>A blank texture: sprites take their size from their rect.</summary>
     public class Texture2D : Object
     {
-        public int width { get; }
-        public int height { get; }
-
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object

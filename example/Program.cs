@@ -29,6 +29,7 @@ public static class Program
             if (line.Trim().Length > 0 && !Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
                 Console.WriteLine(Usage);
         }
+        PlayerLoopHost.SendApplicationQuit();
     }
 
     static bool Run(string[] words)

@@ -161,6 +161,12 @@ public class JobTests : SceneTest
         PlayerLoopHost.SendApplicationFocus(true);
         Assert.Equal(TimeManager.TimeOfDay.Night2, Clock.CurrentTime);
         Assert.False(Pet.GetComponent<SpriteRenderer>().enabled);
+
+        Run(3f);
+        SavePeriod(TimeManager.TimeOfDay.Night1, 0f, 20);
+        PlayerLoopHost.SendApplicationQuit();
+        Assert.Equal((int)TimeManager.TimeOfDay.Night2, PlayerPrefs.GetInt("buni_timeIdx"));
+        Assert.InRange(PlayerPrefs.GetFloat("buni_timeRem"), 2.9f, 4.1f);
     }
 
     [Fact]

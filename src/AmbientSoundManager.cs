@@ -122,13 +122,12 @@ public class AmbientSoundManager : MonoBehaviour
                 break;
         }
 
-        // Immediate writes the raw targets, without masterVolume; later fades scale toward target
-        // * masterVolume.
+        // Immediate writes the targets scaled by masterVolume, as the later fades do.
         if (immediate)
         {
-            SetSourceVolume(windSource, targetWindVolume);
-            SetSourceVolume(birdSource, targetBirdVolume);
-            SetSourceVolume(cricketSource, targetCricketVolume);
+            SetSourceVolume(windSource, targetWindVolume * masterVolume);
+            SetSourceVolume(birdSource, targetBirdVolume * masterVolume);
+            SetSourceVolume(cricketSource, targetCricketVolume * masterVolume);
         }
     }
 

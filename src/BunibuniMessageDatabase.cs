@@ -70,8 +70,8 @@ public class BunibuniMessageEntry
     public string text;
 
     /// <summary>
-    /// All conditions must pass (AND). Null conditions, null entries, blank keys and "ALL" values
-    /// always pass, so an entry with none of these limits matches any context.
+    /// All conditions must pass (AND). Null conditions, null entries, blank keys, blank values and
+    /// "ALL" values always pass, so an entry with none of these limits matches any context.
     /// </summary>
     public bool Matches(IReadOnlyDictionary<string, string> context)
     {
@@ -87,7 +87,7 @@ public class BunibuniMessageEntry
                 continue;
             }
 
-            if (IsAll(condition.value))
+            if (string.IsNullOrWhiteSpace(condition.value) || IsAll(condition.value))
             {
                 continue;
             }

@@ -53,6 +53,7 @@ public class BunibuniMotion : MonoBehaviour
     private Coroutine idlePoyonCoroutine;
     private Coroutine idleMoveCoroutine;
     private Coroutine manualWalkCoroutine;
+    private Coroutine bounceBackCoroutine;
     private BunibuniSpriteController spriteCtrl;
     private BunibuniSleep sleepCtrl;
     private BunibuniTalk talkCtrl;
@@ -67,8 +68,8 @@ public class BunibuniMotion : MonoBehaviour
     public bool IsBouncingBack { get; private set; } = false; // 障害物検知による後退演出中
 
     /// <summary>
-    /// Stops the idle and manual walks and any lie-down, but leaves the breathing coroutine
-    /// running; UnlockMovement restarts only what is null.
+    /// Stops the idle and manual walks, any back-off and any lie-down, but leaves the breathing
+    /// coroutine running; UnlockMovement restarts only what is null.
     /// </summary>
     public void LockMovement()
     {
@@ -84,6 +85,12 @@ public class BunibuniMotion : MonoBehaviour
         {
             StopCoroutine(manualWalkCoroutine);
             manualWalkCoroutine = null;
+        }
+
+        if (bounceBackCoroutine != null)
+        {
+            StopCoroutine(bounceBackCoroutine);
+            bounceBackCoroutine = null;
         }
 
         isMoving = false;
@@ -215,15 +222,16 @@ public class BunibuniMotion : MonoBehaviour
         {
             yield return new WaitForSeconds(idleSeconds);
 
-            // Breathing is skipped while walking because walking rewrites scale through
-            // ApplyDepthScale; one cycle lasts 2.4 s (1.2 s up, 1.2 s down).
+            // Breathing is skipped while walking, and a walk that starts mid-cycle ends the cycle,
+            // because walking rewrites scale through ApplyDepthScale; one cycle lasts 2.4 s (1.2 s
+            // up, 1.2 s down).
             if (!isMoving)
             {
                 float duration = 1.2f;
                 float timer = 0f;
                 Vector3 bigScale = originalScale * idleScale;
 
-                while (timer < duration)
+                while (timer < duration && !isMoving)
                 {
                     timer += Time.deltaTime;
                     transform.localScale = Vector3.Lerp(originalScale, bigScale, timer / duration);
@@ -231,7 +239,7 @@ public class BunibuniMotion : MonoBehaviour
                 }
 
                 timer = 0f;
-                while (timer < duration)
+                while (timer < duration && !isMoving)
                 {
                     timer += Time.deltaTime;
                     transform.localScale = Vector3.Lerp(bigScale, originalScale, timer / duration);
@@ -336,7 +344,8 @@ public class BunibuniMotion : MonoBehaviour
 
                 if (needBounce)
                 {
-                    yield return StartCoroutine(BounceBack(-direction));
+                    bounceBackCoroutine = StartCoroutine(BounceBack(-direction));
+                    yield return bounceBackCoroutine;
                     isMoving = false;
                 }
                 else
@@ -365,10 +374,11 @@ public class BunibuniMotion : MonoBehaviour
         // Only a clamped x marks a wall; a clamped y silently shortens the walk.
         bool hitsWall = !Mathf.Approximately(clampedX, targetX);
         Debug.Log($"[WalkTo] 目的地: x={clampedX:F2} y={clampedY:F2} 端={hitsWall}");
-        // The idle loop is stopped here and restarted by ManualWalk when it finishes, so the two
-        // never move the object at the same time.
+        // The idle loop and any back-off are stopped here and the loop is restarted by ManualWalk
+        // when it finishes, so they never move the object at the same time.
         if (idleMoveCoroutine != null) StopCoroutine(idleMoveCoroutine);
         if (manualWalkCoroutine != null) StopCoroutine(manualWalkCoroutine);
+        if (bounceBackCoroutine != null) StopCoroutine(bounceBackCoroutine);
         isMoving = false;
         // Start point for the y interpolation inside ManualWalk; it also becomes the home point if
         // the walk is interrupted.
@@ -408,8 +418,9 @@ public class BunibuniMotion : MonoBehaviour
                 isMoving = false;
                 IsClickMoving = false;
                 manualWalkCoroutine = null;
-                // Exits without restarting IdleMove or resetting the sprite; the idle loop stays
-                // stopped until another WalkTo or UnlockMovement.
+                // Leaves the sprite to whoever holds the lock; the restarted idle loop waits the
+                // lock out itself.
+                idleMoveCoroutine = StartCoroutine(IdleMove());
                 yield break;
             }
             walkBobTimer += Time.deltaTime;
@@ -448,7 +459,8 @@ public class BunibuniMotion : MonoBehaviour
         // blocked.
         if (stuckDetected || hitsWall)
         {
-            yield return StartCoroutine(BounceBack(-walkDir));
+            bounceBackCoroutine = StartCoroutine(BounceBack(-walkDir));
+            yield return bounceBackCoroutine;
         }
         else
         {

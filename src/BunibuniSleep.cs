@@ -18,6 +18,7 @@ public class BunibuniSleep : MonoBehaviour
     private BunibuniTalk talkCtrl;
     private BunibuniMotion motionCtrl;
     private Coroutine goronLoopCoroutine;
+    private Coroutine goronCoroutine;
 
     public bool IsGoron { get; private set; } = false;
 
@@ -44,13 +45,14 @@ public class BunibuniSleep : MonoBehaviour
 
             if (Random.Range(0, 100) < goronChance)
             {
-                yield return StartCoroutine(DoGoron());
+                goronCoroutine = StartCoroutine(DoGoron());
+                yield return goronCoroutine;
             }
         }
     }
 
     /// <summary>
-    /// Restarts the loop so the canceled DoGoron, running inside it, stops too and the timer starts
+    /// Stops the canceled DoGoron, from the loop or a tap, and restarts the loop so the timer starts
     /// again from zero.
     /// </summary>
     public void CancelGoron()
@@ -61,6 +63,12 @@ public class BunibuniSleep : MonoBehaviour
         {
             StopCoroutine(goronLoopCoroutine);
             goronLoopCoroutine = null;
+        }
+
+        if (goronCoroutine != null)
+        {
+            StopCoroutine(goronCoroutine);
+            goronCoroutine = null;
         }
 
         spriteCtrl?.SetSit();
@@ -74,9 +82,8 @@ public class BunibuniSleep : MonoBehaviour
         if (IsGoron) return;
         if (motionCtrl != null && motionCtrl.IsMoving) return;
 
-        // Runs outside GoronLoop, so CancelGoron does not stop this coroutine; its later SetSit
-        // can still fire after the 20 s.
-        StartCoroutine(DoGoron());
+        // Runs outside GoronLoop; CancelGoron stops it through its handle.
+        goronCoroutine = StartCoroutine(DoGoron());
     }
 
     private IEnumerator DoGoron()

@@ -240,7 +240,7 @@ public class BunibuniTalk : MonoBehaviour
 
         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRect, screenPos, cam, out Vector2 localPoint))
         {
-            localPoint.y += speechAnchorYOffset;
+            localPoint.y += speechAnchorYOffset + speechBubbleOffsetY;
             talkText.rectTransform.anchoredPosition = localPoint;
         }
         else

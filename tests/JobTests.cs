@@ -36,6 +36,21 @@ public class JobTests : SceneTest
         Assert.True(Until(() => PetSprite == "sitSprite", 3f));
         Assert.False(Motion.IsBouncingBack);
         Assert.InRange(PetPosition.x, 8f, 8.5f);
+
+        // A new tap or a lock ends the back-off at once: nothing else moves the pet meanwhile.
+        Click(new Vector3(9.9f, -2f, 0f));
+        Assert.True(Until(() => Motion.IsBouncingBack, 5f));
+        Click(new Vector3(3f, -2f, 0f));
+        Assert.False(Motion.IsBouncingBack);
+        Assert.True(Until(() => PetSprite == "sitSprite", 10f));
+        Assert.Equal(3f, PetPosition.x, 2);
+
+        Click(new Vector3(9.9f, -2f, 0f));
+        Assert.True(Until(() => Motion.IsBouncingBack, 12f));
+        float x = PetPosition.x;
+        Motion.LockMovement();
+        Run(0.5f);
+        Assert.Equal(x, PetPosition.x);
     }
 
     [Fact]
@@ -89,6 +104,19 @@ public class JobTests : SceneTest
         Motion.LockMovement();
         Assert.False(sleep.IsGoron);
         Assert.Equal("sitSprite", PetSprite);
+
+        // A cancelled lie-down, from the timer or a tap, does not end a later one early.
+        Run(5f);
+        Motion.UnlockMovement();
+        sleep.TriggerGoronFromTap();
+        Run(5f);
+        Motion.LockMovement();
+        Motion.UnlockMovement();
+        Run(5f);
+        sleep.TriggerGoronFromTap();
+        Run(16f);
+        Assert.True(sleep.IsGoron);
+        Assert.Equal("goronSprite", PetSprite);
     }
 
     [Fact]

@@ -287,13 +287,13 @@ public class TimeManager : MonoBehaviour
         _resumeApplied = true;
 
         if (!PlayerPrefs.HasKey(KeyTimeSave) ||
-            !long.TryParse(PlayerPrefs.GetString(KeyTimeSave), out long lastSaveTicks))
+            !long.TryParse(PlayerPrefs.GetString(KeyTimeSave), out long lastSaveSeconds))
             return;
 
         long  now     = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         // A clock set backwards gives zero rather than a negative step count. Zero elapsed skips
         // both the restore and the extra save.
-        long  elapsed = Math.Max(0L, now - lastSaveTicks);
+        long  elapsed = Math.Max(0L, now - lastSaveSeconds);
         if (elapsed == 0) return;
 
         int   savedIdx = PlayerPrefs.GetInt(KeyTimeIdx, (int)currentTime);
@@ -578,14 +578,14 @@ public class TimeManager : MonoBehaviour
         remainder = 0f;
 
         if (!PlayerPrefs.HasKey(KeyTimeSave) ||
-            !long.TryParse(PlayerPrefs.GetString(KeyTimeSave), out long lastSaveTicks))
+            !long.TryParse(PlayerPrefs.GetString(KeyTimeSave), out long lastSaveSeconds))
         {
             time = startTime;
             return;
         }
 
         long  now     = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        long  elapsed = Math.Max(0L, now - lastSaveTicks);
+        long  elapsed = Math.Max(0L, now - lastSaveSeconds);
 
         // A missing index falls back to startTime here. The resume path falls back to the current
         // period instead.

@@ -31,7 +31,7 @@ public class CameraAspectFit : MonoBehaviour
     {
         // Example: a 2400x1080 screen has aspect 2.222, wider than 2.0, so spanX = 0.9 and offX =
         // 0.05, leaving 5% black bars on each side.
-        float screenAspect = (float)Screen.width / (float)Screen.height;
+        float screenAspect = (float)Screen.width / Screen.height;
 
         if (screenAspect > designAspect)
         {

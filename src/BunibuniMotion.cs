@@ -427,8 +427,7 @@ public class BunibuniMotion : MonoBehaviour
             stuckElapsed += Time.deltaTime;
             float bobY = Mathf.Sin(walkBobTimer * Mathf.PI * 2f / walkBobPeriod) * walkBobAmplitude;
             float newX = Mathf.MoveTowards(transform.position.x, targetX, walkSpeed * Time.deltaTime);
-            float newY = Mathf.MoveTowards(naturalY, targetY, walkSpeed * Time.deltaTime);
-            naturalY = newY;
+            naturalY = Mathf.MoveTowards(naturalY, targetY, walkSpeed * Time.deltaTime);
             transform.position = new Vector3(newX, naturalY + bobY, transform.position.z);
             ApplyDepthScale();
 
